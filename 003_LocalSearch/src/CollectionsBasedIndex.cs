@@ -4,7 +4,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Runtime.Remoting.Messaging;
 using System.Text.RegularExpressions;
-using PluginCore.Helpers;
 using PluginCore.Utilities;
 using LocalSearch.Computer;
 using log4net;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using PluginCore;
-using PluginCore.Helpers;
 
 namespace LocalSearch
 {

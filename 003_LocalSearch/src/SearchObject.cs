@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using PluginCore;
-using PluginCore.Localization;
 using log4net;
 using log4net.Core;
 using log4net.Config;

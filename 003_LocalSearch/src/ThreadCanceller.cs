@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using PluginCore.Helpers;
 using LocalSearch.Computer;
 using log4net;
 
@@ -38,6 +37,17 @@ namespace LocalSearch
 			lock(this._cancelLocker)
 			{
 				this._cancelRequest = true;
+			}
+		}
+
+		/// <summary>
+		/// Clears a cancel, so that a plugin started again after Dispose can work.
+		/// </summary>
+		public void Reset()
+		{
+			lock (this._cancelLocker)
+			{
+				this._cancelRequest = false;
 			}
 		}
 
