@@ -33,6 +33,20 @@ namespace UI
             // Runs before Main, so the data directory exists before any logging or settings are
             // read.
             PathHelper.PrepareDataDir();
+            ConfigureLog();
+        }
+
+        /// <summary>
+        /// log4net writes to a log file in the data directory.
+        /// </summary>
+        private static void ConfigureLog()
+        {
+            log4net.Layout.PatternLayout layout = new log4net.Layout.PatternLayout("%date [%thread] %-5level %logger - %message%newline");
+            log4net.Appender.FileAppender appender = new log4net.Appender.FileAppender();
+            appender.File = System.IO.Path.Combine(PathHelper.DataDir, "obbevel.log");
+            appender.Layout = layout;
+            appender.ActivateOptions();
+            log4net.Config.BasicConfigurator.Configure(appender);
         }
 
         #region Public Methods
@@ -83,6 +97,7 @@ namespace UI
 
                         // Create main form
                         cmdLineForm = new CommandLineForm();
+                        GlobalServices.Instance.FormRegistry.CommandLineForm = cmdLineForm;
 
                         // Configure global hotkey
                         KeySettings keySettings = GlobalServices.Instance.ProgramSettings.KeySettings;

@@ -296,6 +296,11 @@ namespace UI.Controls
 
         private bool isInWmPaintEvent;
 
+        /// <summary>
+        /// Mono paints the rows from a child control of the list, never inside the list's WM_PAINT.
+        /// </summary>
+        private static readonly bool paintsRowsOutsideWmPaint = Type.GetType("Mono.Runtime") != null;
+
         private void HandlePaint(ref Message m)
         {
             // The flag is true only while the base class handles WM_PAINT; OnDrawItem skips
@@ -312,7 +317,7 @@ namespace UI.Controls
         {
             // Draw requests outside WM_PAINT are skipped; without this the rows can be painted
             // twice or at the wrong time.
-            if (isInWmPaintEvent == false)
+            if (isInWmPaintEvent == false && !paintsRowsOutsideWmPaint)
                 return;
             if (DesignMode)
             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using log4net;
 using PluginCore;
 using UI.CustomForms;
-using UI.Properties;
 
 namespace UI.Utilities {
 	/// <summary>

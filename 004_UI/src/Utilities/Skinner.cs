@@ -124,7 +124,7 @@ namespace UI.Utilities {
         private string SkinFile(string skinName) {
             StringBuilder sb=new StringBuilder();
             sb.Append(PathHelper.SkinsDir);
-            sb.Append("\\");
+            sb.Append(Path.DirectorySeparatorChar);
             sb.Append(skinName);
             sb.Append(".skin");
             return sb.ToString();
@@ -133,7 +133,7 @@ namespace UI.Utilities {
         private string SkinSettingsFile(string skinName) {
             StringBuilder sb=new StringBuilder();
             sb.Append(PathHelper.SkinsDir);
-            sb.Append("\\");
+            sb.Append(Path.DirectorySeparatorChar);
             sb.Append(skinName);
             sb.Append(".ini");
             return sb.ToString();
@@ -405,9 +405,8 @@ namespace UI.Utilities {
                             }
                         }
                     } catch(Exception) {
-                        // An invalid '#' value is logged but leaves the previous NoResultsColor
-                        // unchanged, unlike the other failure paths.
                         log.Error("Bad color was specified: "+data[NO_RESULTS_COLOR]);
+                        form.NoResultsColor=Color.Empty;
                     }
                 }
             } else {
