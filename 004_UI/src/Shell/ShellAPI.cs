@@ -19,50 +19,30 @@ namespace UI.Shell
         [Flags]
         public enum CMF : uint
         {
-            NORMAL = 0x00000000,
-            DEFAULTONLY = 0x00000001,
-            VERBSONLY = 0x00000002,
             EXPLORE = 0x00000004,
-            NOVERBS = 0x00000008,
             CANRENAME = 0x00000010,
-            NODEFAULT = 0x00000020,
-            INCLUDESTATIC = 0x00000040,
-            EXTENDEDVERBS = 0x00000100,
-            RESERVED = 0xffff0000
+            EXTENDEDVERBS = 0x00000100
         }
 
         [Flags]
         public enum TPM : uint
         {
-            LEFTALIGN = 0x0000,
-            RETURNCMD = 0x0100,
+            RETURNCMD = 0x0100
         }
 
         [Flags]
         public enum GCS : uint
         {
-            VERBA = 0,
-            HELPTEXTA = 1,
-            VALIDATEA = 2,
             VERBW = 4,
-            HELPTEXTW = 5,
-            VALIDATEW = 6,
-            UNICODE = 4
+            HELPTEXTW = 5
         }
 
         [Flags]
         public enum CMIC : uint
         {
-            HOTKEY = 0x00000020,
-            ICON = 0x00000010,
-            FLAG_NO_UI = 0x00000400,
             UNICODE = 0x00004000,
-            NO_CONSOLE = 0x00008000,
-            ASYNCOK = 0x00100000,
-            NOZONECHECKS = 0x00800000,
             SHIFT_DOWN = 0x10000000,
             CONTROL_DOWN = 0x40000000,
-            FLAG_LOG_USAGE = 0x04000000,
             PTINVOKE = 0x20000000
         }
 
