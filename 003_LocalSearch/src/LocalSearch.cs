@@ -57,7 +57,7 @@ namespace LocalSearch
 				index = loaded;
 			});
 			TimeSpan interval = TimeSpan.FromMinutes(settingsObject.UpdateInterval);
-			timer = new System.Threading.Timer(delegate { Rescan(new List<string>(settingsObject.ExcludeDirectories), null); }, null, interval, interval);
+			timer = new System.Threading.Timer(delegate { UpdateIndex(new List<string>(settingsObject.ExcludeDirectories), null); }, null, interval, interval);
 		}
 
 		public void Dispose()
@@ -77,7 +77,12 @@ namespace LocalSearch
 		/// </summary>
 		public void UpdateIndex(List<string> excluded, Operation callback)
 		{
-			Rescan(excluded, callback);
+			StartWork(delegate {
+				InMemoryIndex scanned = Scan(excluded);
+				scanned.Create();
+				index = scanned;
+				if (callback != null) callback();
+			});
 		}
 
 		public List<IFilterableObject> Process(List<IFilterableObject> source, string args)
@@ -156,16 +161,6 @@ namespace LocalSearch
 				worker = next;
 				next.Start();
 			}
-		}
-
-		private void Rescan(List<string> excluded, Operation callback)
-		{
-			StartWork(delegate {
-				InMemoryIndex scanned = Scan(excluded);
-				scanned.Create();
-				index = scanned;
-				if (callback != null) callback();
-			});
 		}
 
 		private InMemoryIndex Scan(List<string> excluded)
