@@ -38,6 +38,7 @@ namespace Obbevel.Tests
         {
             Ui.Find<Button>(dialog, "okButton").PerformClick();
             Assert.False(dialog.Visible);
+            Assert.True(Ui.Bar.CommandTextBox.Focused);
         }
 
         [Fact]
@@ -73,6 +74,7 @@ namespace Obbevel.Tests
             dialog = Open();
             Ui.Find<ComboBox>(dialog, "keyBox").SelectedItem = "F3";
             Ui.Find<Button>(dialog, "cancelButton").PerformClick();
+            Assert.True(bar.CommandTextBox.Focused);
             Assert.Equal("F2", GlobalServices.Instance.ProgramSettings.KeySettings.Key);
             dialog = Open();
             Assert.Equal("F2", Ui.Find<ComboBox>(dialog, "keyBox").SelectedItem);

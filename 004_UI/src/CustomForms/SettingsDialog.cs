@@ -152,16 +152,19 @@ namespace UI.CustomForms {
                 GlobalServices.Instance.CompletionService.UpdateCompletionBox();
             }
             Hide();
+            commandLineForm.CommandTextBox.Focus();
         }
 
         private void CancelButtonClick(object sender, EventArgs e) {
             Hide();
+            commandLineForm.CommandTextBox.Focus();
         }
 
         private void SettingsDialogFormClosing(object sender, FormClosingEventArgs e) {
             if (e.CloseReason == CloseReason.UserClosing) {
                 e.Cancel = true;
                 Hide();
+                commandLineForm.CommandTextBox.Focus();
             }
         }
     }
