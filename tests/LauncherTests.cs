@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -73,6 +74,18 @@ namespace Obbevel.Tests
                 Assert.Equal(new[] { "Notepad Plus", "Notepad" }, Names(again, "pad"));
                 // Used once: it also leads for another text.
                 Assert.Equal(new[] { "Notepad Plus", "Notepad" }, Names(again, "note"));
+
+                // Chosen again under another text: the program keeps only the newer one.
+                again.PerformDefaultAction(again.Process(null, "note")[0], false);
+                Start(data);
+                using (var db = new SQLiteConnection("Data Source=" + Path.Combine(data.Path, "Launcher", "launcher.db3")))
+                {
+                    db.Open();
+                    var calls = new List<string>();
+                    using (var reader = new SQLiteCommand("SELECT contracted_input, program_name FROM [calls];", db).ExecuteReader())
+                        while (reader.Read()) calls.Add(reader.GetString(0) + "|" + reader.GetString(1));
+                    Assert.Equal(new[] { "note|Notepad Plus" }, calls);
+                }
             }
         }
 

@@ -219,9 +219,8 @@ namespace Launcher
 
                         SQLiteCommand cmd = dbConnection.CreateCommand();
                         cmd.CommandText = "INSERT INTO [calls] VALUES (@ContractedInput, @ProgramName);";
-                        // program_name is UNIQUE in the calls table, so two inputs mapped to the
-                        // same program make this insert throw. That abandons the whole save, and
-                        // the old rows remain because the transaction is never committed.
+                        // program_name is UNIQUE in the calls table; UpdateHistory keeps one input
+                        // per program.
                         foreach (string input in history.Keys)
                         {
                             cmd.Parameters.AddWithValue("@ContractedInput", input);
@@ -352,7 +351,8 @@ namespace Launcher
         #region History members
         /// <summary>
         /// Remembers the last program chosen for a given search text. A later choice for the same
-        /// text replaces the earlier one, and an empty or null text is not recorded.
+        /// text replaces the earlier one, a program keeps only the last text it was chosen under,
+        /// and an empty or null text is not recorded.
         /// </summary>
         private void UpdateHistory(LaunchObject item)
         {
@@ -361,6 +361,14 @@ namespace Launcher
                 if (history.ContainsKey(item.Tag))
                 {
                     history.Remove(item.Tag);
+                }
+
+                foreach (string input in new List<string>(history.Keys))
+                {
+                    if (history[input] == item.Name)
+                    {
+                        history.Remove(input);
+                    }
                 }
 
                 history.Add(item.Tag, item.Name);
@@ -548,7 +556,7 @@ namespace Launcher
                                     while (dbReader.Read())
                                     {
                                         string dirPath = dbReader.GetString(0);
-                                        DateTime modified = dbReader.GetDateTime(1);                                      
+                                        DateTime modified = dbReader.GetDateTime(1).ToUniversalTime();                                      
 
                                         fsDirs.Add(new DirInfo(dirPath, modified));
                                     }
@@ -573,8 +581,8 @@ namespace Launcher
                                         DateTime fileTimeStamp = Directory.GetLastWriteTimeUtc(fsDir.path);
 
                                         // Write times are taken in UTC here and are compared with
-                                        // the stored time. A directory counts as changed only when
-                                        // its time is strictly later.
+                                        // the stored time, read back in UTC. A directory counts as
+                                        // changed only when its time is strictly later.
                                         if (DateTime.Compare(fileTimeStamp, fsDir.modified) > 0)
                                         {
                                             changedDirs.Add(new DirInfo(fsDir.path, fileTimeStamp));
