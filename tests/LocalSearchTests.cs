@@ -56,11 +56,10 @@ namespace Obbevel.Tests
             return Find(plugin, text).Select(r => r.Description + "|" + r.Name).OrderBy(s => s).ToArray();
         }
 
-        /// <summary>The folder the index gives a file: the drive's name, ":\", then the path below the root.</summary>
+        /// <summary>The folder the index gives a file: its path with a separator at the end.</summary>
         static string Folder(string path)
         {
-            string root = Path.GetPathRoot(path);
-            return root[0] + ":\\" + path.Substring(root.Length) + Path.DirectorySeparatorChar;
+            return path + Path.DirectorySeparatorChar;
         }
 
         [Fact]
@@ -87,6 +86,7 @@ namespace Obbevel.Tests
                 Assert.Equal(expected, Found(plugin, "alpha"));
                 var report = Find(plugin, "report").Single();
                 Assert.Equal(Plugin.PLUGIN_NAME, report.PluginName);
+                Assert.True(File.Exists(Path.Combine(report.Description, report.Name)));
                 plugin.Dispose();
 
                 // A second start reads the index files, so a file made since is not there.
@@ -154,17 +154,18 @@ namespace Obbevel.Tests
             int perDrive = Environment.ProcessorCount * 3 + 1;
             var expected = new List<string>();
             char sep = Path.DirectorySeparatorChar;
-            foreach (char letter in new[] { 'C', 'D' })
+            string root = Path.GetPathRoot(Path.GetTempPath());
+            foreach (string top in new[] { "Data", "More" })
             {
-                Drive drive = Drive.CreateByType("ext", letter);
-                drive.Directories.Add(1, new FileRecord("Data", 0));
+                Drive drive = Drive.CreateByType("ext", root[0]);
+                drive.Directories.Add(1, new FileRecord(top, 0));
                 drive.Directories.Add(2, new FileRecord("Match Folder", 1));
-                expected.Add(letter + ":\\Data" + sep + "|Match Folder");
+                expected.Add(root + top + sep + "|Match Folder");
                 for (int i = 0; i < perDrive; i++)
                 {
                     string name = (i % 2 == 0 ? "match " : "other ") + i;
                     drive.Files.Add((ulong)(10 + i), new FileRecord(name, 2));
-                    if (i % 2 == 0) expected.Add(letter + ":\\Data" + sep + "Match Folder" + sep + "|" + name);
+                    if (i % 2 == 0) expected.Add(root + top + sep + "Match Folder" + sep + "|" + name);
                 }
                 index.AppendDrive(drive);
             }

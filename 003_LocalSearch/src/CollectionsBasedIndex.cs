@@ -138,7 +138,7 @@ namespace LocalSearch
 					driveFiles = dr.Files;
 					map = new Dictionary<ulong, IdNamePair>(driveDirs.Count + driveFiles.Count);
 
-					roots.Add((short)diskCount, dr.Name + ":\\");
+					roots.Add((short)diskCount, dr.RootPath);
 
 					foreach (var pair in driveDirs)
 					{
