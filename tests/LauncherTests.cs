@@ -124,10 +124,15 @@ namespace Obbevel.Tests
                 string folder = tree.Sub("Games");
                 WriteShortcut(Path.Combine(folder, "Chess.lnk"), null);
                 WriteShortcut(Path.Combine(folder, "Checkers.lnk"), null);
+                WriteShortcut(Path.Combine(tree.Sub("Games", "Old"), "Chessmaster.lnk"), null);
                 Directory.SetLastWriteTimeUtc(folder, DateTime.UtcNow.AddHours(-1));
-                Assert.Equal(new[] { "Checkers", "Chess" }, Names(Start(data, tree.Path), "che"));
+                // A configured folder that is not there stops none of the others.
+                Assert.Equal(new[] { "Checkers", "Chess", "Chessmaster" },
+                    Names(Start(data, tree.Path, Path.Combine(tree.Path, "Missing")), "che"));
 
+                // A deleted folder takes its shortcuts along.
                 File.Delete(Path.Combine(folder, "Chess.lnk"));
+                Directory.Delete(Path.Combine(folder, "Old"), true);
                 Assert.Equal(new[] { "Checkers" }, Names(Start(data), "che"));
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using log4net;
 using PluginCore.Utilities;
 using Xunit;
@@ -37,6 +38,18 @@ namespace Obbevel.Tests
                 DatabaseUtils.CreateSettingsDatabase(file, "CREATE TABLE [x] ([a] INTEGER);", 1, log);
                 Assert.False(File.Exists(file));
             }
+        }
+
+        [Fact]
+        public void LatchOpensWhenItsCountIsDone()
+        {
+            var latch = new CountDownLatch(2);
+            latch.Signal();
+            Assert.False(Task.Run(() => latch.Wait()).Wait(200));
+            latch.Signal();
+            Assert.True(Task.Run(() => latch.Wait()).Wait(5000));
+            // With nothing to count, Wait returns at once.
+            Assert.True(Task.Run(() => new CountDownLatch(0).Wait()).Wait(5000));
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using WebSearch;
 using Xunit;
 
@@ -63,6 +65,15 @@ namespace Obbevel.Tests
 
                 var results = again.Process(null, "x");
                 Assert.Equal("Search Example for “x”", Assert.Single(results).Name);
+
+                // More engines than the defaults: the panel opens with a row each.
+                settings = (WebSearchSettings)again.Settings;
+                settings.SearchEngines = WebSearchSettings.DefaultSearchEngines.Concat(engines).ToList();
+                Panel panel = null;
+                var open = new Thread(() => panel = again.GetCustomSettingsPanel()) { IsBackground = true };
+                open.Start();
+                Assert.True(open.Join(10000));
+                Assert.Equal(7, panel.Controls.OfType<DataGridView>().Single().RowCount);
             }
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 using IWshRuntimeLibrary;
@@ -568,11 +569,11 @@ namespace Launcher
 
                                 List<DirInfo> changedDirs = new List<DirInfo>();
                                 List<DirInfo> unchangedDirs = new List<DirInfo>();
+                                List<DirInfo> deletedDirs = new List<DirInfo>();
                                 List<string> existingDirs = new List<string>();
 
-                                // Stored directories that no longer exist fall out of both lists.
-                                // They are not added to existingDirs, so their rows are left in
-                                // place.
+                                // Stored directories that no longer exist go to deletedDirs, and
+                                // their rows are purged with those of the changed ones.
                                 foreach (DirInfo fsDir in fsDirs)
                                 {
                                     if (Directory.Exists(fsDir.path))
@@ -592,6 +593,10 @@ namespace Launcher
                                             unchangedDirs.Add(fsDir);
                                         }
                                     }                                    
+                                    else
+                                    {
+                                        deletedDirs.Add(fsDir);
+                                    }
                                 }
 
                                 var changedPaths = new StringBuilder();
@@ -599,7 +604,7 @@ namespace Launcher
 
                                 // Each changed path gets its own numbered parameter, for example
                                 // "@ChangedDir0,@ChangedDir1", so the IN list stays parameterised.
-                                foreach (DirInfo changedDir in changedDirs)
+                                foreach (DirInfo changedDir in changedDirs.Concat(deletedDirs))
                                 {
                                     string paramName = "@ChangedDir" + changedIndex++;
                                     changedPaths.Append(paramName);
@@ -607,7 +612,7 @@ namespace Launcher
                                     cmd.Parameters.AddWithValue(paramName, changedDir.path);
                                 }
 
-                                if (changedDirs.Count > 0)
+                                if (changedIndex > 0)
                                 {
                                     // Removes the trailing comma left by the loop.
                                     changedPaths.Remove(changedPaths.Length - 1, 1);
@@ -628,8 +633,7 @@ namespace Launcher
                                 List<DirInfo> parentDirs = new List<DirInfo>();
 
                                 // Walks every configured root recursively. A root that is missing
-                                // or unreadable throws, and the exception aborts the whole
-                                // rebuild.
+                                // or unreadable adds no directories.
                                 foreach (string parentDir in settingsObject.Directories)
                                 {
                                     parentDirs.AddRange(getDirs(parentDir));
@@ -826,7 +830,21 @@ namespace Launcher
             
             result.Add(new DirInfo(parent, Directory.GetLastWriteTimeUtc(parent)));
 
-            string[] childrenDirs = Directory.GetDirectories(parent);
+            string[] childrenDirs;
+
+            // A directory that is missing or cannot be read is left out, with all below it.
+            try
+            {
+                childrenDirs = Directory.GetDirectories(parent);
+            }
+            catch (IOException)
+            {
+                return new List<DirInfo>();
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return new List<DirInfo>();
+            }
 
             if (childrenDirs.Length > 0)
             {
@@ -1072,6 +1090,7 @@ namespace Launcher
             catch (Exception e)
             {
                 log.Error("Error occured while reading a database", e);
+                settingsObject = new LauncherSettings();
             }
         }
 

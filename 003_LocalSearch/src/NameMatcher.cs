@@ -36,7 +36,7 @@ namespace LocalSearch
 				{
 					if (start != -1)
 					{
-						if (start != (i - 1)) alternatives.Add(query.Substring(start, i - start));
+						if (start != i) alternatives.Add(query.Substring(start, i - start));
 						// Captures the text before the first quote once, skipping the quote
 						// character itself.
 						if (begin) { tokens.Add(query.Substring(0, start - 1)); begin = false; }
@@ -70,11 +70,11 @@ namespace LocalSearch
 			for (int i = 0; i < alternatives.Count; i++)
 			{
 				// All terms must occur, in any order and ignoring case; a matcher with no terms
-				// matches every name.
+				// matches no name.
 				if (input.IndexOf(alternatives[i], StringComparison.CurrentCultureIgnoreCase) < 0) return false;
 			}
 			
-			return true;
+			return alternatives.Count > 0;
 		}
 	}
 }

@@ -131,9 +131,9 @@ namespace UI
             catch (Exception ex)
             {
                 log.Error("Unhandled exception occured while initializing the application", ex);
-                // The error is logged, then rethrown so the process still fails; "throw ex" resets
-                // the stack trace to this line.
-                throw ex;
+                // The error is logged, then rethrown with its own stack trace so the process still
+                // fails.
+                throw;
             }
         }
         #endregion

@@ -356,7 +356,7 @@ namespace UI
                 cmdStoreSettings.Parameters.AddWithValue("@ParamName", "LastUpdateCheck");
                 // Date only, in invariant-format yyyy-MM-dd, so the time of day is dropped. Load
                 // parses with the same DATE_FORMAT.
-                cmdStoreSettings.Parameters.AddWithValue("@ParamValue", this.LastUpdateCheck.ToString(DATE_FORMAT));
+                cmdStoreSettings.Parameters.AddWithValue("@ParamValue", this.LastUpdateCheck.ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
                 cmdStoreSettings.ExecuteNonQuery();
 
                 

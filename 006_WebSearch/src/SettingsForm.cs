@@ -141,10 +141,10 @@ namespace WebSearch
             
             foreach (var engine in settings.SearchEngines)
                 searchEngines.Rows.Add(engine.Name, engine.URL);
-            // Users cannot add rows, so blank rows are appended until the grid holds as many rows
-            // as there are default engines; these blank rows are the only free slots for new
-            // entries.
-            while (WebSearchSettings.DefaultSearchEngines.Count != searchEngines.RowCount)
+            // Users cannot add rows, so blank rows are appended until the grid holds at least as
+            // many rows as there are default engines; these blank rows are the only free slots for
+            // new entries.
+            while (WebSearchSettings.DefaultSearchEngines.Count > searchEngines.RowCount)
             {
                 searchEngines.Rows.Add();
             }

@@ -201,13 +201,21 @@ namespace WebSearch
                     // only download it once.
                     string icoFile = Path.Combine(icoPath, Web.Url2Host(engine.URL) + ".ico");
 
-                    // A cached file is reused as is; delete it to force a fresh download.
-                    if (!File.Exists(icoFile))
-                        Web.DownloadFile(Web.GetFaviconUrl(engine.Domain), icoFile);
+                    // A cached file is reused as is; delete it to force a fresh download. A failed
+                    // download leaves this engine without an icon and goes on with the next.
+                    try
+                    {
+                        if (!File.Exists(icoFile))
+                            Web.DownloadFile(Web.GetFaviconUrl(engine.Domain), icoFile);
 
-                    // The index i is valid only while objects was built from the same
-                    // SearchEngines list in the same order.
-                    objects[i].Icon = Icon.ExtractAssociatedIcon(icoFile);
+                        // The index i is valid only while objects was built from the same
+                        // SearchEngines list in the same order.
+                        objects[i].Icon = Icon.ExtractAssociatedIcon(icoFile);
+                    }
+                    catch (Exception e)
+                    {
+                        log.Warn("Can't load an icon for websearch", e);
+                    }
 
                     usedIcons.Add(icoFile);
                 }
@@ -421,8 +429,8 @@ namespace WebSearch
                             sqlite_datareader.Close();
 
 
-                            // settingsObject is created here, so when the read fails before this
-                            // line it stays null and later use of it fails.
+                            // settingsObject is created here; when the read fails, the catch
+                            // below puts the defaults in its place.
                             settingsObject = new WebSearchSettings();
 
                             if (vals.ContainsKey("commandAlias"))
@@ -459,6 +467,7 @@ namespace WebSearch
             catch (Exception ex)
             {
                 log.Error("Error occured while reading a database", ex);
+                settingsObject = new WebSearchSettings();
             }
         }
 

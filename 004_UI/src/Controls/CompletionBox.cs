@@ -117,11 +117,14 @@ namespace UI.Controls
                 int y1 = eventArgs.Bounds.Y;
 
                 // Draw the inventory name.
-                eventArgs.Graphics.DrawString(
-                        itemInfo.Label,
-                        Font,
-                        new SolidBrush(eventArgs.ForeColor),
-                        x1, y1);
+                using (Brush labelBrush = new SolidBrush(eventArgs.ForeColor))
+                {
+                    eventArgs.Graphics.DrawString(
+                            itemInfo.Label,
+                            Font,
+                            labelBrush,
+                            x1, y1);
+                }
             }
             else
             {

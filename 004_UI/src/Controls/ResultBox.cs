@@ -421,7 +421,10 @@ namespace UI.Controls
             else
             {
                 string itemStr = Convert.ToString(Results[e.ItemIndex]);
-                g.DrawString(itemStr, Font, new SolidBrush(ForeColor), e.Bounds);
+                using (Brush itemBrush = new SolidBrush(ForeColor))
+                {
+                    g.DrawString(itemStr, Font, itemBrush, e.Bounds);
+                }
             }
         }
 

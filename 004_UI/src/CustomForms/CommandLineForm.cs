@@ -675,7 +675,9 @@ namespace UI.CustomForms {
 
         private void ExecutePipeBody(object command) {
             // This runs on a worker thread. Every change to a control goes through Invoke onto the
-            // UI thread.
+            // UI thread. An Invoke still queued when a newer query aborted this thread changes
+            // nothing.
+            Thread self = Thread.CurrentThread;
             Query query = QueryParser.ParseQueryString(command.ToString());
 
             List<IFilterableObject> results;
@@ -685,6 +687,7 @@ namespace UI.CustomForms {
                 results = RequestExecutor.ExecuteQuery(query);
                 if (results.Count == 1 && results[0] is WaitObject) {
                     Invoke((MethodInvoker)delegate {
+                        if (executePipeThread != self) return;
                         resultForm.ResultBox.Invalidate();
                         HideResultBox(this, EventArgs.Empty);
                         commandText.BackColor = Color.FromKnownColor(KnownColor.Window);
@@ -694,6 +697,7 @@ namespace UI.CustomForms {
 
             if (results.Count > 0) {
                 Invoke((MethodInvoker)delegate {
+                    if (executePipeThread != self) return;
                     resultForm.ResultBox.Results = results;
                     resultForm.ResultBox.Invalidate();
                     ShowResultsBox(this, EventArgs.Empty);
@@ -701,6 +705,7 @@ namespace UI.CustomForms {
                 });
             } else {
                 Invoke((MethodInvoker)delegate {
+                    if (executePipeThread != self) return;
                     HideResultBox(this, EventArgs.Empty);
                     if (!noResultsColor.IsEmpty) {
                         // The no-results colour is used only when the last request has non-blank

@@ -47,6 +47,7 @@ namespace UI.Shell
             if (hr != 0)
             {
                 logger.DebugFormat("ShellAPI.SHBindToParent failed with result {0:x4}", hr);
+                Marshal.FreeCoTaskMem(pidlMain);
                 return;
             }
 
@@ -157,6 +158,10 @@ namespace UI.Shell
 
                 if (ptrIContextMenu3 != IntPtr.Zero)
                     Marshal.Release(ptrIContextMenu3);
+
+                // The folder's own pointer and the pidl it is relative to go last.
+                Marshal.Release(ptrShellFolderRelative);
+                Marshal.FreeCoTaskMem(pidlMain);
             }
         }
 
@@ -183,7 +188,7 @@ namespace UI.Shell
             hr = desktopFolder.BindToObject(pidlMain, IntPtr.Zero, ref ShellAPI.IID_IShellFolder, out retPtr);
             if (hr == 0)
             {
-                UI.Shell.Interfaces.IContextMenu contextMenu;
+                UI.Shell.Interfaces.IContextMenu contextMenu = null;
                 IntPtr ptrMenu = IntPtr.Zero;
                 IntPtr ptrIContextMenu = IntPtr.Zero; // keeps the contextmenu's IUnknown, needs to be freed on menu's destruction
                 IntPtr ptrIContextMenu2 = IntPtr.Zero;
@@ -224,12 +229,18 @@ namespace UI.Shell
                 }
                 finally
                 {
+                    if (contextMenu != null) Marshal.ReleaseComObject(contextMenu);
                     ShellAPI.DestroyMenu(ptrMenu);
                     if (ptrIContextMenu != IntPtr.Zero) Marshal.Release(ptrIContextMenu);
                     if (ptrIContextMenu2 != IntPtr.Zero) Marshal.Release(ptrIContextMenu2);
                     if (ptrIContextMenu3 != IntPtr.Zero) Marshal.Release(ptrIContextMenu3);
+                    Marshal.Release(retPtr);
                 }
             }
+
+            if (pidlMain != IntPtr.Zero) Marshal.FreeCoTaskMem(pidlMain);
+            Marshal.ReleaseComObject(desktopFolder);
+            Marshal.Release(ptrDesktopFolder);
         }
     }
 }

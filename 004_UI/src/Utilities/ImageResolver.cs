@@ -44,6 +44,7 @@ namespace UI.Utilities
                     new Rectangle(posX, posY, 16, 16),
                     GraphicsUnit.Pixel);
             }
+            imageComp.Dispose();
 
             // Bitmaps stay cached and shared for the life of the resolver, so callers must not
             // dispose them.

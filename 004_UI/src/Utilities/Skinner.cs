@@ -70,9 +70,8 @@ namespace UI.Utilities {
         /// <returns></returns>
         public bool SkinFileExists(string skinName) {
             
-            // The name is checked as a path as given, unlike Apply, which looks for it in the
-            // skins folder with a .skin extension.
-            return File.Exists(skinName);
+            // Looked for as Apply does: in the skins folder with a .skin extension.
+            return File.Exists(SkinFile(skinName));
         }
 
         /// <summary>
@@ -108,7 +107,12 @@ namespace UI.Utilities {
                 settings.Add(EDITBOX_X,"188");
             }
 
+            // The earlier skin's image is released, which also frees its file.
+            Image oldImage=form.BackgroundImage;
             form.BackgroundImage=bmp;
+            if(oldImage!=null) {
+                oldImage.Dispose();
+            }
             // The form takes the image's size, and ApplySettings depends on it: the default width
             // and vertical centring are computed from form.Width and form.Height.
             form.Size=bmp.Size;
@@ -170,9 +174,8 @@ namespace UI.Utilities {
                 // the line without a message, and so do blank lines and lines without a key.
                 string[] parsed=line.Split(new  char[] { '=' });
                 if(parsed.Length == 2 && parsed[0].Trim().Length > 0) {
-                    // Add throws on a repeated key, so an .ini with the same key twice aborts the
-                    // whole Apply.
-                    ret.Add(parsed[0].Trim(),parsed[1].Trim());
+                    // A repeated key takes the value of its last line.
+                    ret[parsed[0].Trim()]=parsed[1].Trim();
 
                 }
             }
@@ -240,7 +243,7 @@ namespace UI.Utilities {
         private void ApplyEditBoxFontSize(Dictionary<string,string> data) {
             if(data.ContainsKey(EDITBOX_FONT_SIZE)) {
                 try {
-                    float font_size=float.Parse(data[EDITBOX_FONT_SIZE]);
+                    float font_size=float.Parse(data[EDITBOX_FONT_SIZE],System.Globalization.CultureInfo.InvariantCulture);
                     // Only the size changes; the box keeps its current font family.
                     form.CommandTextBox.Font=new System.Drawing.Font(form.CommandTextBox.Font.FontFamily,font_size);
                 } catch(Exception) {
@@ -408,6 +411,8 @@ namespace UI.Utilities {
                         log.Error("Bad color was specified: "+data[NO_RESULTS_COLOR]);
                         form.NoResultsColor=Color.Empty;
                     }
+                } else {
+                    form.NoResultsColor=Color.Empty;
                 }
             } else {
                 form.NoResultsColor=Color.Empty;

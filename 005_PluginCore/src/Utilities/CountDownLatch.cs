@@ -16,10 +16,9 @@ namespace PluginCore.Utilities
         /// <param name="count">Sum of tasks to complete</param>
         public CountDownLatch(int count)
         {
-            // A count of zero or less never reaches exactly zero on decrement, so Wait would block
-            // forever.
+            // With a count of zero or less there is nothing to wait for, so the event starts set.
             m_remain = count;
-            m_event = new ManualResetEvent(false);
+            m_event = new ManualResetEvent(count <= 0);
         }
 
         /// <summary>
