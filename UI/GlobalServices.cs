@@ -19,7 +19,7 @@ namespace UI
         /// Constructing the resolver loads the sprite bitmap, so a missing image file makes the
         /// singleton fail on first use.
         /// </summary>
-        private readonly ImageResolver imgageResolver = new ImageResolver();
+        private readonly ImageResolver imageResolver = new ImageResolver();
         private readonly PluginService pluginService = new PluginService();
         private readonly CompletionService completionService = new CompletionService();
         private readonly FormRegistry formRegistry = new FormRegistry();
@@ -54,7 +54,7 @@ namespace UI
         {
             get
             {
-                return imgageResolver;
+                return imageResolver;
             }
         }
 

@@ -135,9 +135,9 @@ namespace UI
         }
 
         /// <summary>
-        /// Entry point for loading. A missing file or a schema other than version 2 is deleted and
-        /// rebuilt from the current in-memory values, so any stored preferences in an old-schema
-        /// file are lost.
+        /// Entry point for loading. A missing file or a schema other than PROGRAM_SETTINGS_VERSION
+        /// is deleted and rebuilt from the current in-memory values, so any stored preferences in
+        /// an old-schema file are lost.
         /// </summary>
         public void CheckAndCreateDatabase()
         {
@@ -162,8 +162,8 @@ namespace UI
         }
 
         /// <summary>
-        /// Returns true only when version_info holds the value 2. Any error, including a missing
-        /// table or a non-database file, counts as not OK.
+        /// Returns true only when version_info holds PROGRAM_SETTINGS_VERSION. Any error, including
+        /// a missing table or a non-database file, counts as not OK.
         /// </summary>
         private bool IsDatabaseSchemaOk(string dbFilename)
         {
@@ -190,10 +190,7 @@ namespace UI
                                 {
                                     int versionNumber = reader.GetInt32(0);
 
-                                    // Must stay equal to PROGRAM_SETTINGS_VERSION. Bumping the
-                                    // constant without changing this check would recreate the
-                                    // database on every start.
-                                    if (versionNumber == 2)
+                                    if (versionNumber == PROGRAM_SETTINGS_VERSION)
                                     {
                                         isDatabaseSchemaOk = true;
                                         break;
@@ -436,11 +433,11 @@ namespace UI
                     using (SQLiteTransaction transaction = conn.BeginTransaction())
                     {
                         // Load disabled plugins
-                        using (SQLiteCommand cmdDisblePlugins = conn.CreateCommand())
+                        using (SQLiteCommand cmdLoadSettings = conn.CreateCommand())
                         {
-                            cmdDisblePlugins.CommandText = "SELECT * FROM [disabled_plugins];";
+                            cmdLoadSettings.CommandText = "SELECT * FROM [disabled_plugins];";
 
-                            SQLiteDataReader reader = cmdDisblePlugins.ExecuteReader();
+                            SQLiteDataReader reader = cmdLoadSettings.ExecuteReader();
                             List<string> lstDisabledPlugins = new List<string>();
                             string pluginName;
                             if (reader.HasRows)
@@ -454,8 +451,8 @@ namespace UI
                             reader.Close();
 
                             // Load settings
-                            cmdDisblePlugins.CommandText = "SELECT * FROM [settings];";
-                            reader = cmdDisblePlugins.ExecuteReader();
+                            cmdLoadSettings.CommandText = "SELECT * FROM [settings];";
+                            reader = cmdLoadSettings.ExecuteReader();
                             Dictionary<string,string> lstSettings = new Dictionary<string,string>();
 
                             if (reader.HasRows)
@@ -598,8 +595,7 @@ namespace UI
         #endregion
         
         /// <summary>
-        /// Schema version written to version_info. IsDatabaseSchemaOk compares against a literal 2,
-        /// so both must change together.
+        /// Schema version written to version_info, and the one IsDatabaseSchemaOk accepts.
         /// </summary>
         const int PROGRAM_SETTINGS_VERSION = 2;
         /// <summary>

@@ -20,8 +20,7 @@ namespace UI.Controls
         #region Class Members
         
         /// <summary>
-        /// Owned by the control and disposed in Dispose; nothing is added to it in the shown code,
-        /// so it may stay null.
+        /// Owned by the control and disposed in Dispose; nothing is added to it, so it stays null.
         /// </summary>
         private IContainer components;
         private ColumnHeader columnHeader;
@@ -33,7 +32,7 @@ namespace UI.Controls
 		private List<IFilterableObject> results = new List<IFilterableObject>();
 
         /// <summary>
-        /// Declared with room for ten entries but never read or written in the shown code.
+        /// Declared with room for ten entries but never read or written.
         /// </summary>
         private Dictionary<int,Bitmap> backBuffer = new Dictionary<int,Bitmap>(10);
         private Font littleFont;
@@ -353,9 +352,9 @@ namespace UI.Controls
             if (Results[e.ItemIndex] != null)
             {
                 IFilterableObject ifo = Results[e.ItemIndex];
-                int x0 = 1;
+                int topMargin = 1;
                 int x1 = 0;
-                int y1 = e.Bounds.Y + x0;
+                int y1 = e.Bounds.Y + topMargin;
                 int iconWidth = 0;
                 // File-backed results try the shell icon first and fall back to the plugin or
                 // sprite icon when no icon is found.
@@ -385,7 +384,7 @@ namespace UI.Controls
                         Rectangle bounds = e.Bounds;
                         // The icon is centred on the first text line, not the whole row: with
                         // Font.Height 22 and a 16-pixel icon, y1 = Y + 1 + 3.
-                        y1 = bounds.Y + x0 + (Font.Height - fileIcon.Height) / 2;
+                        y1 = bounds.Y + topMargin + (Font.Height - fileIcon.Height) / 2;
                         g.DrawIcon(fileIcon, 0, y1);
                         iconWidth = fileIcon.Width;
                     }
@@ -401,7 +400,7 @@ namespace UI.Controls
 
                 // The name starts 3 pixels to the right of the icon.
                 x1 = iconWidth + 3;
-                y1 = e.Bounds.Y + x0;
+                y1 = e.Bounds.Y + topMargin;
                 Color fgColor = e.Item.Selected ? SystemColors.HighlightText : ForeColor;
                 
                 using (Brush textBrush = new SolidBrush(fgColor))

@@ -407,7 +407,7 @@ namespace UI.CustomForms {
                             GlobalServices.Instance.PluginService.LookupPluginByName(targetPluginName) != null) {
                             IPlugin targetPlugin = GlobalServices.Instance.PluginService.LookupPluginByName(targetPluginName);
                             try {
-                                ((ICommand)targetPlugin).PerformDefaultAction(item, special);
+                                targetPlugin.PerformDefaultAction(item, special);
                             } catch (Exception e) {
                                 log.ErrorFormat("Error occured while executing default action on the plugin {0}: {1}",
                                     targetPluginName, e);
@@ -423,11 +423,10 @@ namespace UI.CustomForms {
 
         private void showHelpInBrowser()
         {
-            string strExeFilePath = Application.StartupPath;
-            string result = Path.Combine(strExeFilePath, GlobalConstants.HELP_PATH);
+            string helpFile = Path.Combine(Application.StartupPath, GlobalConstants.HELP_PATH);
             // Help opens only if the help file exists next to the executable.
-            if(File.Exists(result)) {
-                Process.Start(result);
+            if(File.Exists(helpFile)) {
+                Process.Start(helpFile);
             }
         }
 
@@ -553,8 +552,8 @@ namespace UI.CustomForms {
             // the shell menu.
             if (shellMenu.iContextMenu3 != null) {
                 const int WM_MENUCHAR = 0x120;
-                if (m.Msg == WM_MENUCHAR && shellMenu.iContextMenu3.HandleMenuMsg2((uint)m.Msg, (IntPtr)m.WParam, 
-                        (IntPtr)m.LParam, IntPtr.Zero) == 0) {
+                if (m.Msg == WM_MENUCHAR && shellMenu.iContextMenu3.HandleMenuMsg2((uint)m.Msg, m.WParam, 
+                        m.LParam, IntPtr.Zero) == 0) {
                     return;
                 }
             }
@@ -736,7 +735,7 @@ namespace UI.CustomForms {
             if (!String.IsNullOrEmpty(content)) {
                 // The caret is saved and the whole text reset to black and the base font. Only
                 // keywords that match a completion label are then re-highlighted.
-                int specialPos = commandText.SelectionStart;
+                int caretPosition = commandText.SelectionStart;
                 commandText.SelectAll();
                 commandText.SelectionColor = Color.Black;
                 commandText.SelectionFont = commandText.Font;
@@ -759,7 +758,7 @@ namespace UI.CustomForms {
                 }
                 // Restoring the caret with a zero-length selection and default formatting stops
                 // newly typed text from inheriting the highlight.
-                commandText.SelectionStart = specialPos;
+                commandText.SelectionStart = caretPosition;
                 commandText.SelectionLength = 0;
                 commandText.SelectionColor = Color.Black;
                 commandText.SelectionFont = commandText.Font;

@@ -40,7 +40,7 @@ namespace UI.QueryUtilities
                 }
                 else
                 {
-                    ICommand command = plugins.LookupFilter(request.Command) ?? (ICommand)plugins.LookupPluginByAlias(request.Command);
+                    ICommand command = plugins.LookupFilter(request.Command) ?? plugins.LookupPluginByAlias(request.Command);
                     if (command != null)
                         results = Run(command, results, request.Arguments);
                 }

@@ -35,12 +35,10 @@ namespace UI.Utilities {
             List<PluginWrapper> enabled = GlobalServices.Instance.PluginService.EnabledPlugins;
             foreach(PluginWrapper pw in enabled) {
                 PluginCore.IPlugin ipl=pw.Instance;
-                // Every enabled plugin instance is cast to IFilteringCommand; one that does not
-                // implement it throws here.
-                string desc=((IFilteringCommand)ipl).Command;
+                string alias=ipl.Command;
                 if(ipl.Settings!=null && !string.IsNullOrEmpty(ipl.Settings.CommandAlias))
-                    desc=ipl.Settings.CommandAlias;
-                CommandCompletionListItem ccli=new CommandCompletionListItem(desc,ipl.Description);
+                    alias=ipl.Settings.CommandAlias;
+                CommandCompletionListItem ccli=new CommandCompletionListItem(alias,ipl.Description);
                 commandCompletions.Add(ccli);
             }
 
@@ -48,8 +46,8 @@ namespace UI.Utilities {
             foreach(IFilteringCommand filter in filters) {
 
                 // A filter's name is used as both label and description.
-                FilterCompletionListItem ccli=new FilterCompletionListItem(filter.Name,filter.Name);
-                commandCompletions.Add(ccli);
+                FilterCompletionListItem fcli=new FilterCompletionListItem(filter.Name,filter.Name);
+                commandCompletions.Add(fcli);
             }
             log.DebugFormat("Command completion list has been updated. {0} completions available",commandCompletions.Count);
         }
