@@ -19,19 +19,19 @@ namespace LocalSearch
 	{
 		private struct DriveId
 		{
-			public byte letter;
+			public byte number;
 			public ulong id;
 
-			public DriveId(byte letter, ulong id)
+			public DriveId(byte number, ulong id)
 			{
-				this.letter = letter;
+				this.number = number;
 				this.id = id;
 			}
 		}
 
 		/// <summary>
-		/// DriveId.letter holds the drive's 1-based position in the drive list, not its letter; it
-		/// keys both roots and globalParents.
+		/// DriveId.number is the drive's 1-based position in the drive list; it keys both roots and
+		/// globalParents.
 		/// </summary>
 		private struct NameDriveIdPair
 		{
@@ -48,7 +48,7 @@ namespace LocalSearch
 
 		private struct IdNamePair
 		{
-			public ulong id;
+			public ulong parentId;
 
 			/// <summary>
 			/// Position of the entry in globalFilenames before sorting; sortedIndexes translates it
@@ -56,9 +56,9 @@ namespace LocalSearch
 			/// </summary>
 			public int nameNumber;
 
-			public IdNamePair(ulong id, int nameNumber)
+			public IdNamePair(ulong parentId, int nameNumber)
 			{
-				this.id = id;
+				this.parentId = parentId;
 				this.nameNumber = nameNumber;
 			}
 		}
@@ -80,7 +80,7 @@ namespace LocalSearch
 		//disks and their roots map
 		private Dictionary<short, string> roots = new Dictionary<short, string>();
 
-		//maps from short back to disk letter and name index
+		//maps a drive number to the parent id and name index of each entry
 		private Dictionary<short, Dictionary<UInt64, IdNamePair>> globalParents = new Dictionary<short, Dictionary<ulong, IdNamePair>>();
 
 		//sorted index of filenames. Keys are not sorted
@@ -138,7 +138,7 @@ namespace LocalSearch
 					driveFiles = dr.Files;
 					map = new Dictionary<ulong, IdNamePair>(driveDirs.Count + driveFiles.Count);
 
-					roots.Add((short)diskCount, dr.RootPath);
+					roots.Add(diskCount, dr.RootPath);
 
 					foreach (var pair in driveDirs)
 					{
@@ -160,7 +160,7 @@ namespace LocalSearch
 						filenamesCount++;
 					}
 
-					globalParents.Add((short)diskCount, map);
+					globalParents.Add(diskCount, map);
 				}
 
 				log.DebugFormat("Collection-based index has been created in {0} ms. Objects: {1}", (DateTime.Now - now).TotalMilliseconds, globalFilenames.Length);
@@ -218,8 +218,7 @@ namespace LocalSearch
 					// not lost.
 					if ((i == cpuCount - 1) || (end >= globalFilenames.Length) || (globalFilenames.Length - end < partLen)) end = globalFilenames.Length;
 
-					PartialSearchDelegate pa = new PartialSearchDelegate(this.partialSearchOperation.Invoke);
-					IAsyncResult r = pa.BeginInvoke(matcher, start, end, new AsyncCallback(PartialSearchCallback), null);
+					IAsyncResult r = partialSearchOperation.BeginInvoke(matcher, start, end, new AsyncCallback(PartialSearchCallback), null);
 
 					partialResults.Add(r);
 				}
@@ -267,22 +266,22 @@ namespace LocalSearch
 			UInt64 id = 0;
 			UInt64 parentId = 0;
 			string filename = "";
-			Int16 driveLetterCode = 0;
+			Int16 driveNumber = 0;
 
 			for (int i = start; i < end; i++)
 			{
 				if (matcher.Match(globalFilenames[i].name))
 				{
 					id = globalFilenames[i].driveId.id;
-					driveLetterCode = (short)globalFilenames[i].driveId.letter;
+					driveNumber = globalFilenames[i].driveId.number;
 					// Maps the name's original position back to its sorted slot, since
 					// globalFilenames was reordered after the maps were built.
-					filename = globalFilenames[sortedIndexes[globalParents[driveLetterCode][id].nameNumber]].name;
+					filename = globalFilenames[sortedIndexes[globalParents[driveNumber][id].nameNumber]].name;
 
-					parentId = globalParents[driveLetterCode][id].id;
+					parentId = globalParents[driveNumber][id].parentId;
 
 					StringBuilder path = new StringBuilder(255);
-					path.Append(roots[driveLetterCode]).Append(GetParentPath(parentId, globalParents[driveLetterCode]));
+					path.Append(roots[driveNumber]).Append(GetParentPath(parentId, globalParents[driveNumber]));
 
 					matches.Add(new FileObject(filename, path.ToString()));
 				}
@@ -305,7 +304,7 @@ namespace LocalSearch
 			{
 				IdNamePair idn = driveParents[id];
 				sb.Insert(0, Path.DirectorySeparatorChar).Insert(0, globalFilenames[sortedIndexes[idn.nameNumber]].name);
-				id = idn.id;
+				id = idn.parentId;
 			}
 
 			return sb.ToString();

@@ -29,11 +29,11 @@ namespace LocalSearch {
 			// The trimmed alias is written back so the box shows exactly what was stored.
 			settingsObject.CommandAlias = commandAliasBox.Text.Trim();
 			commandAliasBox.Text = settingsObject.CommandAlias;
-			int temp;
+			int interval;
 			// Text that does not parse keeps the previous interval; for example "10m" leaves it
 			// unchanged.
-			bool result = int.TryParse(updateIntervalBox.Text.Trim(), out temp);
-			settingsObject.UpdateInterval = result ? temp : settingsObject.UpdateInterval;
+			bool parsed = int.TryParse(updateIntervalBox.Text.Trim(), out interval);
+			settingsObject.UpdateInterval = parsed ? interval : settingsObject.UpdateInterval;
 			updateIntervalBox.Text = settingsObject.UpdateInterval.ToString();
 			// The list is rebuilt from the view. Labels can be edited, so blank entries are
 			// skipped.

@@ -64,25 +64,25 @@ namespace LocalSearch.Computer
 				{
 					// Each drive is rescanned into a fresh object of the same file-system type,
 					// leaving the cached drive list untouched.
-					Drive driver = Drive.CreateByType(dr.FsType.ToString(), dr.Name);
-					driver.LoadFromSystem(excludeDirs);
+					Drive scanned = Drive.CreateByType(dr.FsType, dr.Name);
+					scanned.LoadFromSystem(excludeDirs);
 					// Exclusions are applied again after loading, in addition to being passed to
 					// the scan.
-					driver.Exclude(excludeDirs);
+					scanned.Exclude(excludeDirs);
 					
 					if (memoryOper != null)
 					{
-						memoryOper(driver);
+						memoryOper(scanned);
 					}
 
 					if (fileOper != null)
 					{
-						fileOper(driver);
+						fileOper(scanned);
 					}
 
 					// Drops the scanned drive before the next one is loaded, so only one drive's
 					// records are held in memory at a time.
-					driver = null;
+					scanned = null;
 					GC.Collect();
 				}
 			}
