@@ -413,7 +413,7 @@ namespace Launcher
         /// </summary>
         public List<IFilterableObject> Process(List<IFilterableObject> source, string args)
         {
-            List<LaunchObject> shortcuts = new List<LaunchObject>();
+            List<LaunchObject> launchObjects = new List<LaunchObject>();
 
             if (args != null)
             {
@@ -464,14 +464,14 @@ namespace Launcher
                         // it in history under this exact text.
                         item.Tag = request;
 
-                        shortcuts.Add(item);
+                        launchObjects.Add(item);
                     }
                 }
             }
 
             List<IFilterableObject> result = new List<IFilterableObject>();
 
-            foreach (LaunchObject item in shortcuts)
+            foreach (LaunchObject item in launchObjects)
             {
                 result.Add(item);
             }
@@ -1095,8 +1095,8 @@ namespace Launcher
         }
 
         /// <summary>
-        /// Schema for the database. version_info is presumably what DatabaseUtils uses to check the
-        /// schema against PLUGIN_VERSION.
+        /// Schema for the database. version_info is what DatabaseUtils.IsDatabaseSchemaOk checks
+        /// against PLUGIN_VERSION.
         /// </summary>
         private void CreateSettingsDatabase(string dbFilename)
         {
