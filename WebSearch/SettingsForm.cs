@@ -23,23 +23,23 @@ namespace WebSearch
             this.commandAliasLabel = new System.Windows.Forms.Label();
             this.searchEngine = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.searchUrl = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            var l1 = new System.Windows.Forms.Label();
+            var searchEnginesLabel = new System.Windows.Forms.Label();
             this.customSettingsPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.searchEngines)).BeginInit();
             this.SuspendLayout();
             // 
-            // label1
+            // searchEnginesLabel
             // 
-            l1.AutoSize = true;
-            l1.Location = new System.Drawing.Point(12, 48);
-            l1.Name = "label1";
-            l1.Size = new System.Drawing.Size(81, 13);
-            l1.TabIndex = 3;
-            l1.Text = "Search engines";
+            searchEnginesLabel.AutoSize = true;
+            searchEnginesLabel.Location = new System.Drawing.Point(12, 48);
+            searchEnginesLabel.Name = "searchEnginesLabel";
+            searchEnginesLabel.Size = new System.Drawing.Size(81, 13);
+            searchEnginesLabel.TabIndex = 3;
+            searchEnginesLabel.Text = "Search engines";
             // 
             // customSettingsPanel
             // 
-            this.customSettingsPanel.Controls.Add(l1);
+            this.customSettingsPanel.Controls.Add(searchEnginesLabel);
             this.customSettingsPanel.Controls.Add(this.searchEngines);
             this.customSettingsPanel.Controls.Add(this.commandAliasBox);
             this.customSettingsPanel.Controls.Add(this.commandAliasLabel);

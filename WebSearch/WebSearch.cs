@@ -34,12 +34,12 @@ namespace WebSearch
         SettingsForm form;
         #endregion
 
-        const string LAUNCHER_DB_FILENAME = "websearch.db3";
+        const string DB_FILENAME = "websearch.db3";
 
         string pluginDataDir = null; // plugin data directory
         List<WebSearchObject> objects;
 
-        #region ILauncherPlugin Members
+        #region IPlugin properties
         delegate void BackgroundDelegate();
         static readonly ILog log = LogManager.GetLogger(typeof(WebSearchPlugin));
 
@@ -145,7 +145,7 @@ namespace WebSearch
         }
         #endregion
 
-        #region IObbevelLauncherPlugin Members
+        #region ICommand members
         public void Initialize(string dataDir)
         {
             LoadObjectsAsync();
@@ -310,12 +310,12 @@ namespace WebSearch
             return foundObjects;
         }
 
-        #endregion // IObbevelLauncherPlugin
+        #endregion // ICommand members
 
         #region Database functions
         private void StoreSettingsToDatabase()
         {
-            String path = Path.Combine(pluginDataDir, LAUNCHER_DB_FILENAME);
+            String path = Path.Combine(pluginDataDir, DB_FILENAME);
 
 
             // Nothing is written when the file is missing; CheckAndCreateDatabase must have
@@ -326,15 +326,15 @@ namespace WebSearch
                 {
                     DateTime startTime = DateTime.Now;
 
-                    using (SQLiteConnection m_dbConn = new SQLiteConnection(String.Format("Data Source={0}", path)))
+                    using (SQLiteConnection dbConnection = new SQLiteConnection(String.Format("Data Source={0}", path)))
                     {
-                        m_dbConn.Open();
+                        dbConnection.Open();
 
                         // Both tables are wiped and refilled inside one transaction so a failure
                         // rolls back to the previous contents instead of leaving them empty.
-                        using (var transaction = m_dbConn.BeginTransaction())
+                        using (var transaction = dbConnection.BeginTransaction())
                         {
-                            using (SQLiteCommand cmd = m_dbConn.CreateCommand())
+                            using (SQLiteCommand cmd = dbConnection.CreateCommand())
                             {
                                 // Clearing tables
                                 cmd.CommandText = "DELETE FROM [settings];";
@@ -343,7 +343,7 @@ namespace WebSearch
                                 cmd.ExecuteNonQuery();
                             }
 
-                            using (SQLiteCommand cmd = m_dbConn.CreateCommand())
+                            using (SQLiteCommand cmd = dbConnection.CreateCommand())
                             {
                                 // Filling settings table
                                 cmd.CommandText = "INSERT INTO [settings] VALUES (@RecordName, @RecordValue);";
@@ -399,13 +399,13 @@ namespace WebSearch
             {
                 DateTime startTime = DateTime.Now;
 
-                using (SQLiteConnection m_dbConn = new SQLiteConnection(String.Format("Data Source={0}", dbFilename)))
+                using (SQLiteConnection dbConnection = new SQLiteConnection(String.Format("Data Source={0}", dbFilename)))
                 {
-                    m_dbConn.Open();
+                    dbConnection.Open();
 
-                    using (var transaction = m_dbConn.BeginTransaction())
+                    using (var transaction = dbConnection.BeginTransaction())
                     {
-                        using (SQLiteCommand cmd = m_dbConn.CreateCommand())
+                        using (SQLiteCommand cmd = dbConnection.CreateCommand())
                         {
                             cmd.CommandText = "SELECT * FROM [settings];";
 
@@ -492,7 +492,7 @@ namespace WebSearch
         private void CheckAndCreateDatabase()
         {
             //if db file exists
-            string fullPath = Path.Combine(pluginDataDir, LAUNCHER_DB_FILENAME);
+            string fullPath = Path.Combine(pluginDataDir, DB_FILENAME);
 
             // A missing file or a schema that does not match PLUGIN_VERSION both lead to deleting
             // the file and starting over with default settings, so stored engines are lost on a
