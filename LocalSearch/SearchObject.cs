@@ -84,7 +84,7 @@ namespace LocalSearch
 		/// </summary>
 		public string PluginName
 		{
-			get { return "LocalSearch"; }
+			get { return LocalSearch.PLUGIN_NAME; }
 		}
 
 		public bool PaintOverlay

@@ -33,7 +33,7 @@ namespace UI
         /// Default hotkey is Win+Escape. Modifier and key are stored as strings and only parsed
         /// into a Hotkey by KeySettings.ToHotkey.
         /// </summary>
-        private KeySettings keySettings			=	new KeySettings("Win", Keys.Escape);
+        private KeySettings keySettings			=	new KeySettings(KeySettings.WIN_MODIFIER, Keys.Escape);
         private string skinName					=	GlobalConstants.DEFAULT_SKIN_NAME;
         private Point obbevelPosition				=	Point.Empty;
         private string defaultCommand			=	GlobalConstants.DEFAULT_COMMAND;
